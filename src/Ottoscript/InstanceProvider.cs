@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Ottoscript
+{
+    public interface InstanceProvider
+    {
+        IEnumerable<string> GetKeywords();
+
+        Instance Provide();
+    }
+}
