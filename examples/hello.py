@@ -1,0 +1,4 @@
+greeting = 'Hello'
+
+def greet(name):
+    return greeting + ', ' + name + '!'
