@@ -2,6 +2,7 @@ using System;
 using System.Dynamic;
 using System.Collections.Generic;
 using System.Linq;
+using System.Numerics;
 using IronPython.Hosting;
 using IronPython.Runtime;
 using IronPython.Runtime.Operations;
@@ -72,11 +73,11 @@ namespace Ottoscript.IronPython
             }
             else if (val.Type == PType.Array)
             {
-                return val.ToArray().Select(x => PValueToPython(x)).ToList();
+                return new PythonList(DefaultContext.Default, val.ToArray().Select(x => PValueToPython(x)).ToList());
             }
             else if (val.Type == PType.Object)
             {
-                var dict = new Dictionary<string, object>();
+                var dict = new PythonDictionary();
                 foreach (var kvp in val.ToObject())
                 {
                     dict.Add(kvp.Key, PValueToPython(kvp.Value));
@@ -128,11 +129,15 @@ namespace Ottoscript.IronPython
             {
                 return (PValue)((long)val);
             }
+            if (val is BigInteger big)
+            {
+                return (PValue)((long)big);
+            }
             if (val is double)
             {
                 return (PValue)((double)val);
             }
-            if (val is PythonFunction pyfunc)
+            if (val is PythonFunction || val is VariableDelegate)
             {
                 return new PValue(arr =>
                 {
@@ -141,7 +146,7 @@ namespace Ottoscript.IronPython
                     {
                         cargs[i] = PValueToPython(arr[i]);
                     }
-                    var ret = PythonCalls.Call(pyfunc, cargs);
+                    var ret = PythonCalls.Call(val, cargs);
                     return PythonToPValue(ret);
                 });
             }

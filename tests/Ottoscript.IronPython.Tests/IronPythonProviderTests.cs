@@ -42,12 +42,13 @@ namespace Ottoscript.IronPython.Tests
         [Fact]
         public void ReadsPythonValues()
         {
-            Python.AddString("n = None\nb = True\ns = 'hi'\ni = 7\nf = 1.5\nl = [1, 'a']\nd = {'k': {'x': [2]}}\ndef g(): pass", "test");
+            Python.AddString("n = None\nb = True\ns = 'hi'\ni = 7\nf = 1.5\nbig = 2**40\nl = [1, 'a']\nd = {'k': {'x': [2]}}\ndef g(): pass", "test");
             Assert.Equal(PType.Null, Python["n"].Type);
             Assert.True(Python["b"].ToBoolean());
             Assert.Equal("hi", Python["s"].ToString());
             Assert.Equal(7, Python["i"].ToInt64());
             Assert.Equal(1.5, Python["f"].ToFloat64());
+            Assert.Equal(1L << 40, Python["big"].ToInt64());
             var list = Python["l"].ToArray();
             Assert.Equal(1, list[0].ToInt64());
             Assert.Equal("a", list[1].ToString());
@@ -74,6 +75,8 @@ namespace Ottoscript.IronPython.Tests
             Assert.Equal(2, result[4].ToInt64());
             Assert.Equal("x", result[5].ToString());
             Assert.Equal(4, result[6].ToInt64());
+            Assert.Equal("x", Python["a"].ToArray()[1].ToString());
+            Assert.Equal(3, Python.AddString("o", "test").ToObject()["k"].ToInt64());
         }
 
         [Fact]
@@ -89,6 +92,7 @@ namespace Ottoscript.IronPython.Tests
         {
             Python["count"] = new PValue(args => args.Count);
             Python["echo"] = new PValue(args => args[0]);
+            Assert.Equal(1, Python["count"].ToFunction()(new PArray { 2 }).ToInt64());
             Assert.Equal(3, Python.AddString("count(1, 'a', None)", "test").ToInt64());
             Assert.Equal(0, Python.AddString("count()", "test").ToInt64());
             Assert.Equal("hi!", Python.AddString("echo('hi') + '!'", "test").ToString());
