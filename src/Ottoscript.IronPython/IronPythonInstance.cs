@@ -39,14 +39,14 @@ namespace Ottoscript.IronPython
 
         public override PValue AddFile(string filename)
         {
-            var pyfunc = Engine.CreateScriptSourceFromFile(filename).Execute(Scope);
-            return PythonToPValue(pyfunc);
+            var result = Engine.CreateScriptSourceFromFile(filename).Execute(Scope);
+            return PythonToPValue(result);
         }
 
         public override PValue AddString(string code, string from)
         {
-            var pyfunc = Engine.CreateScriptSourceFromString(code, from).Execute(Scope);
-            return PythonToPValue(pyfunc);
+            var result = Engine.CreateScriptSourceFromString(code, from).Execute(Scope);
+            return PythonToPValue(result);
         }
 
         public object PValueToPython(PValue val)
